@@ -1,0 +1,250 @@
+using System;
+using System.Text;
+using System.Data;
+using CommonData;
+namespace BusinessDao
+{
+    /// <summary>
+    /// 地区表的数据库接口实现类
+    /// </summary>
+    public class MRegion : BaseDao
+    {
+        /// <summary>
+        /// 构造方法
+        /// </summary>
+        public MRegion()
+        {
+        }
+
+        /// <summary>
+        /// 构造方法
+        /// </summary>
+        /// <param name="SqlConnectStr">数据库连接字符串</param>
+        public MRegion(string SqlConnectStr)
+        {
+            DBManager = new DataBaseManager(SqlConnectStr);
+        }
+
+        #region 自定义函数
+
+        /// <summary>
+        /// 创建查询Sql语句的接口<br/>
+        /// 参数中的名字默认是小写
+        /// </summary>
+        /// <param name="sql">sql语句</param>
+        ///  <returns>数据集</returns>
+        public DataSet GetList(string sql)
+        {
+            StringBuilder Strsql = new StringBuilder();
+            Strsql.AppendLine(" SELECT  ");
+            Strsql.AppendLine(" * ");
+            Strsql.AppendLine(" FROM [dbo].[MRegion] WHERE ValidFlag=1 ");
+            Strsql.AppendLine(sql);
+            return DBManager.ExecuteDataSet(Strsql.ToString());
+        }
+
+        /// <summary>
+        /// 创建查询Sql语句的接口<br/>
+        /// 参数中的名字默认是小写
+        /// </summary>
+        /// <param name="Param">工作参数对象</param>
+        ///  <returns>数据集</returns>
+        public DataSet GetList(WorkParameters Param)
+        {
+            StringBuilder Strsql = new StringBuilder();
+            Strsql.AppendLine(" SELECT  ");
+            Strsql.AppendLine(" * ");
+            Strsql.AppendLine(" FROM [dbo].[MRegion] WHERE ValidFlag=1 ");
+            if (Param.Contains("GUID"))
+                Strsql.AppendLine(" and  convert(nvarchar(40),[GUID]) = " + Param.GetSqlParam("GUID"));
+            if (Param.Contains("SortColumn"))
+            {
+                string sortColumn = (Param.GetParam("SortColumn") ?? "").Replace("]", "]]");
+                string sortType = (Param.GetParam("SortType") ?? "").Trim();
+                if (!sortType.Equals("asc", StringComparison.OrdinalIgnoreCase) && !sortType.Equals("desc", StringComparison.OrdinalIgnoreCase))
+                    sortType = "";
+                Strsql.Append(" order by [" + sortColumn + "] " + sortType);
+            }
+            return DBManager.ExecuteDataSet(Strsql.ToString());
+        }
+        #endregion
+
+        #region 必须重载的函数
+
+        /// <summary>
+        /// 创建添加Sql语句的接口
+        /// </summary>
+        /// <param name="Param">工作参数对象</param>
+        ///  <returns>sql语句</returns>
+        public override string _Add(WorkParameters Param)
+        {
+            StringBuilder Strsql = new StringBuilder();
+
+
+            Strsql.AppendLine(" INSERT INTO [MRegion] ");
+            Strsql.AppendLine(" ( ");
+            Strsql.AppendLine(" [RegionName] ");                        //  地区名称
+
+            Strsql.AppendLine(" ,[RegionNumber] ");                     //  地区编码
+
+            Strsql.AppendLine(" ,[CreateUser]");                        //  创建人
+            Strsql.AppendLine(" ,[UpdateUser]");                        //  更新人
+            if (Param.Contains("GUID"))
+            {
+                Strsql.AppendLine(" ,[GUID] ");                         //  地区ID
+            }
+
+            Strsql.AppendLine(" ) ");
+            Strsql.AppendLine(" VALUES ");
+            Strsql.AppendLine(" ( ");
+            Strsql.AppendLine(" " + Param.GetSqlParam("RegionName"));                 //  地区名称
+
+            Strsql.AppendLine(" , " + Param.GetSqlParam("RegionNumber"));              //  地区编码
+
+            Strsql.AppendLine(" , " + Param.GetSqlParam("CreateUser"));                //  创建人
+            Strsql.AppendLine(" , " + Param.GetSqlParam("UpdateUser"));                //  更新人
+            if (Param.Contains("GUID"))
+            {
+                Strsql.AppendLine(" , " + Param.GetSqlParam("GUID"));                  //  地区ID
+            }
+
+            Strsql.AppendLine(" ) ");
+
+            return Strsql.ToString();
+        }
+
+        /// <summary>
+        /// 创建修改Sql语句的接口
+        /// </summary>
+        /// <param name="Param">工作参数对象</param>
+        ///  <returns>sql语句</returns>
+        public override string _Update(WorkParameters Param)
+        {
+
+            StringBuilder Strsql = new StringBuilder();
+            Strsql.AppendLine(" UPDATE [MRegion] ");
+            Strsql.AppendLine(" SET  ");
+
+            Strsql.AppendLine(" [GUID] =  [GUID] ");                    //  地区ID
+            Strsql.AppendLine(" ,[UpdateTime]= getdate()");
+            if (Param.Contains("RegionName"))
+                Strsql.AppendLine(" ,[RegionName] =  " + Param.GetSqlParam("RegionName"));       //  地区名称
+
+            if (Param.Contains("RegionNumber"))
+                Strsql.AppendLine(" ,[RegionNumber] = " + Param.GetSqlParam("RegionNumber"));    //  地区编码
+
+            if (Param.Contains("UpdateUser"))
+                Strsql.AppendLine(" ,[UpdateUser] = " + Param.GetSqlParam("UpdateUser"));        //  更新人
+            Strsql.AppendLine(" WHERE  ");
+
+            Strsql.AppendLine(" convert(nvarchar(40),[GUID]) =  " + Param.GetSqlParam("GUID"));
+            return Strsql.ToString();
+        }
+
+        /// <summary>
+        /// 创建删除Sql语句的接口
+        /// </summary>
+        /// <param name="Param">工作参数对象</param>
+        ///  <returns>sql语句</returns>
+        public override string _Delete(WorkParameters Param)
+        {
+            StringBuilder Strsql = new StringBuilder();
+            string[] s = Param.GetParam("GUID").Split(',');
+            foreach (string a in s)
+            {
+                Strsql.AppendLine(" UPDATE [MRegion] ");
+                Strsql.AppendLine(" SET ValidFlag=0");
+                Strsql.AppendLine(" where ");
+                Strsql.AppendLine(" convert(nvarchar(40),[GUID]) = '" + Function.Quote(a) + "'");
+            }
+            return Strsql.ToString();
+        }
+
+        #endregion
+        /// <summary>
+        /// 创建查询Sql语句的接口<br/>
+        /// 列：guid Icon DepartmentNumber 
+        /// DepartmentName ValidFlag
+        /// </summary>
+        /// <param name="id">地区ID</param>
+        ///  <returns>数据集</returns>
+        public DataSet GetDepartment(string id)
+        {
+            StringBuilder Strsql = new StringBuilder();
+            Strsql.AppendLine(" select ");
+            Strsql.AppendLine(" convert(nvarchar(40),t.[GUID]) as [GUID] ");
+            Strsql.AppendLine(" ,t.[DepartmentNumber] ");
+            Strsql.AppendLine(" ,t.[DepartmentName] ");
+            Strsql.AppendLine(" ,t.[ValidFlag] ");
+            Strsql.AppendLine(" ,case t.[Count] ");
+            Strsql.AppendLine(" when '0' then 'BlackStar' ");
+            Strsql.AppendLine(" else 'LightStar' end as [Icon] ");
+            Strsql.AppendLine(" from ( ");
+            Strsql.AppendLine(" SELECT  ");
+
+            Strsql.AppendLine(" a.[GUID] ");
+            Strsql.AppendLine(" ,a.[DepartmentNumber] ");
+            Strsql.AppendLine(" ,a.[DepartmentName] ");
+            Strsql.AppendLine(" ,a.[ValidFlag] ");
+
+            Strsql.AppendLine(" ,(Select count(1) from dbo.MNodeRelate ");
+            Strsql.AppendLine(" where ");
+            Strsql.AppendLine(" NodeID=a.[GUID] and [ParentNodeID] = '" + Function.Quote(id) + "' and [ValidFlag] = '1') as [Count] ");
+
+            Strsql.AppendLine(" ,(Select count(1) from dbo.MNodeRelate  ");
+            Strsql.AppendLine(" where  ");
+            Strsql.AppendLine(" NodeID=a.[GUID] and [ParentNodeID] <> '" + Function.Quote(id) + "' and [ValidFlag] = '1') as [EctCount]  ");
+
+
+            Strsql.AppendLine(" FROM [dbo].[MDepartment] as a ");
+
+            Strsql.AppendLine(" ) as t ");
+
+            Strsql.AppendLine(" where ");
+            Strsql.AppendLine(" t.[ValidFlag] = '1' ");
+            Strsql.AppendLine(" and t.[EctCount] = 0");
+            Strsql.AppendLine(" order by t.[Count] desc,[DepartmentNumber] ");
+
+
+            return DBManager.ExecuteDataSet(Strsql.ToString());
+        }
+
+        /// <summary>
+        /// 创建查询Sql语句的接口<br/>
+        /// 列：GUID RegionName ValidFlag Icon
+        /// </summary>
+        /// <param name="id">地区ID</param>
+        ///  <returns>数据集</returns>
+        public DataSet GetRegion(string id)
+        {
+            StringBuilder Strsql = new StringBuilder();
+            Strsql.AppendLine(" select ");
+            Strsql.AppendLine("  convert(nvarchar(40),t.[GUID]) as [GUID] ");
+            Strsql.AppendLine(" ,t.[RegionName] ");
+            Strsql.AppendLine(" ,t.[ValidFlag] ");
+            Strsql.AppendLine(" ,case t.[Count] ");
+            Strsql.AppendLine(" when '0' then 'BlackStar' ");
+            Strsql.AppendLine(" else 'LightStar' end as [Icon] ");
+            Strsql.AppendLine(" from ( ");
+            Strsql.AppendLine(" SELECT  ");
+
+            Strsql.AppendLine(" a.[GUID] ");
+            Strsql.AppendLine(" ,a.[RegionName] ");
+            Strsql.AppendLine(" ,a.[ValidFlag] ");
+
+            Strsql.AppendLine(" ,(Select count(1) from dbo.MNodeRelate ");
+            Strsql.AppendLine(" where ");
+            Strsql.AppendLine(" NodeID='" + Function.Quote(id) + "' and [ParentNodeID] = a.[GUID] and [ValidFlag] = '1') as [Count] ");
+
+            Strsql.AppendLine(" FROM [dbo].[MRegion] as a ");
+
+            Strsql.AppendLine(" ) as t ");
+
+            Strsql.AppendLine(" where ");
+            Strsql.AppendLine(" t.[ValidFlag] = '1' ");
+            Strsql.AppendLine(" order by t.[Count] desc,[RegionName] ");
+
+            return DBManager.ExecuteDataSet(Strsql.ToString());
+        }
+    }
+}

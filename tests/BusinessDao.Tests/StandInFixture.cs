@@ -1,0 +1,49 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Linq;
+using CommonData;
+using SqlServerStandIn;
+
+namespace BusinessDao.Tests
+{
+    /// <summary>The stand-in for SQL Server on a free port, with db/schema.sql: one database a test class.</summary>
+    public sealed class StandInFixture : IDisposable
+    {
+        private readonly StandInServer Server;
+
+        public StandInFixture()
+        {
+            string root = AppContext.BaseDirectory;
+            while (!File.Exists(Path.Combine(root, "db", "schema.sql")))
+                root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
+            Server = new StandInServer(0, Path.Combine(root, "db", "schema.sql"));
+        }
+
+        public string ConnectionString
+        {
+            get { return Server.ConnectionString; }
+        }
+
+        /// <summary>Parameters as a caller makes them: a one-row DataTable of names and values.</summary>
+        public static WorkParameters P(params string[] namesAndValues)
+        {
+            DataTable table = new DataTable();
+            for (int i = 0; i < namesAndValues.Length; i += 2)
+                table.Columns.Add(namesAndValues[i]);
+            table.Rows.Add(namesAndValues.Where((v, i) => i % 2 == 1).ToArray<object>());
+            return new WorkParameters(table, true);
+        }
+
+        /// <summary>The values of one column of the first table.</summary>
+        public static string[] Column(DataSet ds, string name)
+        {
+            return ds.Tables[0].Rows.Cast<DataRow>().Select(r => Convert.ToString(r[name])).ToArray();
+        }
+
+        public void Dispose()
+        {
+            Server.Dispose();
+        }
+    }
+}

@@ -177,6 +177,8 @@ namespace SqlServerStandIn
             {
                 Token token = t[i];
                 Token next = i + 1 < t.Count ? t[i + 1] : null;
+                if (token.Kind == TokenKind.Bracket && token.Text.StartsWith("[") && token.Text.Contains("]]"))
+                    token.Text = "`" + token.Text.Substring(1, token.Text.Length - 2).Replace("]]", "]").Replace("`", "``") + "`"; // SQLite's [] has no escape
                 if (token.Is("isnull") && next != null && next.Is("("))
                     token.Text = "ifnull";
                 else if (token.Is("convert") && Matches(t, i + 1, "(", "nvarchar", "(", null, ")", ","))

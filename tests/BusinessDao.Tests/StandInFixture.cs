@@ -25,14 +25,22 @@ namespace BusinessDao.Tests
             get { return Server.ConnectionString; }
         }
 
+        /// <summary>A DataTable as a caller fills it: column names split at spaces, a row each.</summary>
+        public static DataTable Table(string columns, params string[][] rows)
+        {
+            DataTable table = new DataTable();
+            foreach (string column in columns.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+                table.Columns.Add(column);
+            foreach (string[] row in rows)
+                table.Rows.Add(row);
+            return table;
+        }
+
         /// <summary>Parameters as a caller makes them: a one-row DataTable of names and values.</summary>
         public static WorkParameters P(params string[] namesAndValues)
         {
-            DataTable table = new DataTable();
-            for (int i = 0; i < namesAndValues.Length; i += 2)
-                table.Columns.Add(namesAndValues[i]);
-            table.Rows.Add(namesAndValues.Where((v, i) => i % 2 == 1).ToArray<object>());
-            return new WorkParameters(table, true);
+            string[] names = namesAndValues.Where((v, i) => i % 2 == 0).ToArray();
+            return new WorkParameters(Table(string.Join(" ", names), namesAndValues.Where((v, i) => i % 2 == 1).ToArray()), true);
         }
 
         /// <summary>The values of one column of the first table.</summary>

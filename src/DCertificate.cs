@@ -270,7 +270,7 @@ namespace BusinessDao
         public DataSet GetGridList(string temp)
         {
 
-            return null;
+            return GetList(temp);
         }
 
         #endregion

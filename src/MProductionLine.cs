@@ -1,6 +1,8 @@
 using CommonData;
 using System;
+using System.Collections.Generic;
 using System.Data;
+using System.Data.SqlClient;
 using System.Linq;
 using System.Text;
 
@@ -18,10 +20,33 @@ namespace BusinessDao
             this.DBManager = new DataBaseManager(SqlConnectStr);
         }
 
+        /// <summary>
+        /// 获取有效的生产线及其工序，参数中有GUID时只取该生产线
+        /// </summary>
+        /// <param name="param">参数集</param>
+        /// <returns></returns>
         public DataSet GetLineAndSequence(WorkParameters param)
         {
             StringBuilder sbSql = new StringBuilder();
-            return this.DBManager.ExecuteDataSet(sbSql.ToString());
+            List<SqlParameter> parameters = new List<SqlParameter>();
+            sbSql.AppendLine(" SELECT  ");
+            sbSql.AppendLine(" convert(nvarchar(40),a.[GUID]) as [GUID] ");
+            sbSql.AppendLine(" ,a.[LineNumber] ");
+            sbSql.AppendLine(" ,a.[LineName] ");
+            sbSql.AppendLine(" ,convert(nvarchar(40),b.[GUID]) as [SequenceID] ");
+            sbSql.AppendLine(" ,b.[SequenceNumber] ");
+            sbSql.AppendLine(" ,b.[SequenceName] ");
+            sbSql.AppendLine(" FROM [dbo].[MProductionLine] as a ");
+            sbSql.AppendLine(" left join [dbo].[MSequence] as b ");
+            sbSql.AppendLine(" on b.[LineID] = convert(nvarchar(40),a.[GUID]) and b.[ValidFlag] = 1 ");
+            sbSql.AppendLine(" WHERE a.[ValidFlag] = 1 ");
+            if (param.Contains("GUID"))
+            {
+                sbSql.AppendLine(" and convert(nvarchar(40),a.[GUID]) = @GUID ");
+                parameters.Add(new SqlParameter("@GUID", SqlDbType.NVarChar, 40) { Value = param.GetParam("GUID") });
+            }
+            sbSql.AppendLine(" order by a.[LineNumber],b.[SequenceNumber] ");
+            return this.DBManager.ExecuteDataSet(sbSql.ToString(), parameters.ToArray());
         }
 
         /// <summary>

@@ -1,0 +1,101 @@
+using System;
+using System.Data;
+using System.Linq;
+using Xunit;
+using static BusinessDao.Tests.StandInFixture;
+
+namespace BusinessDao.Tests
+{
+    /// <summary>Production lines and their sequences: MProductionLine, MSequence.</summary>
+    public class LineTests : IClassFixture<StandInFixture>
+    {
+        private readonly string Db;
+        private readonly MProductionLine Dao;
+
+        public LineTests(StandInFixture fixture)
+        {
+            Db = fixture.ConnectionString;
+            Dao = new MProductionLine(Db);
+        }
+
+        private string AddLine(string number, string name)
+        {
+            string id = Guid.NewGuid().ToString().ToUpperInvariant();
+            Dao.Add(P("GUID", id, "LineNumber", number, "LineName", name, "CreateUser", "u"));
+            return id;
+        }
+
+        [Fact]
+        public void LinesAreAddedListedUpdatedDeletedAndGivenWithTheirSequences()
+        {
+            string first = AddLine("R1", "Rolling");
+            string second = AddLine("R2", "Rivets");
+            MSequence sequences = new MSequence(Db);
+            sequences.Add(P("SequenceNumber", "20", "SequenceName", "Cut", "LineID", first));
+            sequences.Add(P("SequenceNumber", "10", "SequenceName", "Feed", "LineID", first));
+            sequences.Add(P("SequenceNumber", "10", "SequenceName", "Drill", "LineID", second));
+
+            string rLines = " and LineNumber like 'R%' order by LineNumber";
+            Assert.Equal(new[] { "Rolling", "Rivets" }, Column(Dao.GetList(rLines), "LineName"));
+            Assert.Equal(new[] { "Rivets" }, Column(Dao.GetList(P("GUID", second, "SortColumn", "LineNumber", "SortType", "desc")), "LineName"));
+            DataSet both = Dao.GetLineAndSequence(P());
+            Assert.Equal(new[] { first, first, second }, Column(both, "GUID"));
+            Assert.Equal(new[] { "Feed", "Cut", "Drill" }, Column(both, "SequenceName"));
+            Assert.Equal(new[] { "Drill" }, Column(Dao.GetLineAndSequence(P("GUID", second)), "SequenceName"));
+
+            Dao.Update(P("GUID", first, "LineName", "Rolling 2", "UpdateUser", "v"));
+            Dao.Delete(P("GUID", second));
+            Assert.Equal(new[] { "Rolling 2" }, Column(Dao.GetList(rLines), "LineName"));
+            Assert.Equal(new[] { "Rolling 2", "Rolling 2" }, Column(Dao.GetLineAndSequence(P()), "LineName"));
+        }
+
+        [Fact]
+        public void SortTypeOtherThanAscOrDescIsDropped()
+        {
+            AddLine("S2", "B");
+            AddLine("S1", "A");
+            string[] numbers = Column(Dao.GetList(P("SortColumn", "LineNumber", "SortType", "desc; DELETE FROM MProductionLine")), "LineNumber");
+            Assert.Equal(numbers.OrderBy(n => n, StringComparer.Ordinal), numbers);
+            Assert.Equal(new[] { "A" }, Column(Dao.GetList(" and LineNumber = 'S1'"), "LineName"));
+        }
+
+        [Fact]
+        public void PickersStarTheLinesWorkCentreAndTheAssetsUnderIt()
+        {
+            string line = AddLine("P1", "Paint"), other = AddLine("P2", "Press");
+            string centre = Guid.NewGuid().ToString(), otherCentre = Guid.NewGuid().ToString();
+            Dao.DBManager.ExecuteNonQuery("INSERT INTO MWorkCenter (GUID, WorkCenterName) VALUES (N'" + otherCentre + "', N'A centre') INSERT INTO MWorkCenter (GUID, WorkCenterName) VALUES (N'" + centre + "', N'B centre')");
+            MNodeRelate links = new MNodeRelate(Db);
+            links.Add(P("NodeID", line, "ParentNodeID", centre, "NodeType", "5"));
+            DAsset assets = new DAsset(Db);
+            string[] ids = { Guid.NewGuid().ToString(), Guid.NewGuid().ToString(), Guid.NewGuid().ToString() };
+            for (int i = 0; i < 3; i++)
+                assets.Add(P("GUID", ids[i], "AssetBarcode", "A" + i, "AssetName", "Asset " + i));
+            links.Add(P("NodeID", ids[1], "ParentNodeID", line, "NodeType", "4"));
+            links.Add(P("NodeID", ids[2], "ParentNodeID", other, "NodeType", "4"));
+
+            DataSet centres = Dao.GetWorkCenter(line);
+            Assert.Equal(new[] { centre, otherCentre }, Column(centres, "GUID"));
+            Assert.Equal(new[] { "LightStar", "BlackStar" }, Column(centres, "Icon"));
+            DataSet underLine = Dao.GetAsset(line);
+            Assert.Equal(new[] { "Asset 1", "Asset 0" }, Column(underLine, "AssetName"));
+            Assert.Equal(new[] { "LightStar", "BlackStar" }, Column(underLine, "Icon"));
+        }
+
+        [Fact]
+        public void SequencesAreAddedListedUpdatedAndDeleted()
+        {
+            MSequence dao = new MSequence(Db);
+            string line = Guid.NewGuid().ToString();
+            dao.Add(P("SequenceNumber", "010", "SequenceName", "Weld", "LineID", line, "CreateUser", "u"));
+            dao.Add(P("SequenceNumber", "020", "SequenceName", "Grind", "LineID", line, "CreateUser", "u"));
+
+            DataSet sorted = dao.GetList(P("LineID", line, "SortColumn", "SequenceNumber", "SortType", "desc"));
+            Assert.Equal(new[] { "Grind", "Weld" }, Column(sorted, "SequenceName"));
+            string[] guids = Column(sorted, "GUID");
+            dao.Update(P("GUID", guids[1], "SequenceName", "Spot weld", "UpdateUser", "v"));
+            dao.Delete(P("GUID", guids[0]));
+            Assert.Equal(new[] { "Spot weld" }, Column(dao.GetList(" and LineID = '" + line + "'"), "SequenceName"));
+        }
+    }
+}

@@ -26,6 +26,7 @@ namespace SqlServerStandIn
     {
         private readonly TcpListener Listener;
         private readonly string DatabasePath;
+        private readonly ConcurrentDictionary<TcpClient, bool> Clients = new ConcurrentDictionary<TcpClient, bool>();
         private readonly ConcurrentDictionary<string, InlineFunction> Functions = new ConcurrentDictionary<string, InlineFunction>(StringComparer.OrdinalIgnoreCase);
 
         /// <summary>The port it listens on (a free one when 0 was asked for).</summary>
@@ -66,7 +67,13 @@ namespace SqlServerStandIn
                 while (true)
                 {
                     TcpClient client = Listener.AcceptTcpClient();
-                    new Thread(() => new TdsSession(this, client).Run()) { IsBackground = true }.Start();
+                    Clients[client] = true;
+                    new Thread(() =>
+                    {
+                        new TdsSession(this, client).Run();
+                        bool gone;
+                        Clients.TryRemove(client, out gone);
+                    }) { IsBackground = true }.Start();
                 }
             }
             catch (SocketException) { }
@@ -158,6 +165,8 @@ namespace SqlServerStandIn
         public void Dispose()
         {
             Listener.Stop();
+            foreach (TcpClient client in Clients.Keys)
+                client.Dispose();
             SqliteConnection.ClearAllPools();
             foreach (string suffix in new[] { "", "-wal", "-shm" })
             {

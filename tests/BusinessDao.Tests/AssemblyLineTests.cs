@@ -7,13 +7,13 @@ using static BusinessDao.Tests.StandInFixture;
 namespace BusinessDao.Tests
 {
     /// <summary>Assembly-line plans: DAssemblyLineImport.</summary>
-    public class AssemblyLineTests : IClassFixture<StandInFixture>
+    public class AssemblyLineTests : StandInFixture
     {
         private readonly DAssemblyLineImport Dao;
 
-        public AssemblyLineTests(StandInFixture fixture)
+        public AssemblyLineTests()
         {
-            Dao = new DAssemblyLineImport(fixture.ConnectionString);
+            Dao = new DAssemblyLineImport(Db);
         }
 
         private void AddPlan(string product, string line, string date, string plan)

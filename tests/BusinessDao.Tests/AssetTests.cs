@@ -7,14 +7,12 @@ using static BusinessDao.Tests.StandInFixture;
 namespace BusinessDao.Tests
 {
     /// <summary>Assets: DAsset, with the nodes of MNodeRelate above them.</summary>
-    public class AssetTests : IClassFixture<StandInFixture>
+    public class AssetTests : StandInFixture
     {
-        private readonly string Db;
         private readonly DAsset Dao;
 
-        public AssetTests(StandInFixture fixture)
+        public AssetTests()
         {
-            Db = fixture.ConnectionString;
             Dao = new DAsset(Db);
         }
 

@@ -7,14 +7,12 @@ using static BusinessDao.Tests.StandInFixture;
 namespace BusinessDao.Tests
 {
     /// <summary>Production lines and their sequences: MProductionLine, MSequence.</summary>
-    public class LineTests : IClassFixture<StandInFixture>
+    public class LineTests : StandInFixture
     {
-        private readonly string Db;
         private readonly MProductionLine Dao;
 
-        public LineTests(StandInFixture fixture)
+        public LineTests()
         {
-            Db = fixture.ConnectionString;
             Dao = new MProductionLine(Db);
         }
 

@@ -1,3 +1,4 @@
+using System;
 using System.Data;
 using Xunit;
 using static BusinessDao.Tests.StandInFixture;
@@ -5,14 +6,8 @@ using static BusinessDao.Tests.StandInFixture;
 namespace BusinessDao.Tests
 {
     /// <summary>Departments, regions and their links.</summary>
-    public class OrganizationTests : IClassFixture<StandInFixture>
+    public class OrganizationTests : StandInFixture
     {
-        private readonly string Db;
-
-        public OrganizationTests(StandInFixture fixture)
-        {
-            Db = fixture.ConnectionString;
-        }
 
         [Fact]
         public void DepartmentRecordsAreAddedListedUpdatedAndDeleted()
@@ -31,6 +26,73 @@ namespace BusinessDao.Tests
             DataSet left = dao.GetList("");
             Assert.Equal(new[] { "Paint" }, Column(left, "DepartmentName"));
             Assert.Equal(new[] { "v" }, Column(left, "UpdateUser"));
+        }
+
+        private string AddRegion(MRegion dao, string name)
+        {
+            string id = Guid.NewGuid().ToString().ToUpperInvariant();
+            dao.Add(P("GUID", id, "RegionName", name, "RegionNumber", name, "CreateUser", "u"));
+            return id;
+        }
+
+        private string AddDepartment(string name)
+        {
+            string id = Guid.NewGuid().ToString().ToUpperInvariant();
+            new MDepartment(Db).Add(P("GUID", id, "DepartmentName", name, "DepartmentNumber", name));
+            return id;
+        }
+
+        private void Link(string node, string parent, string type)
+        {
+            new MNodeRelate(Db).Add(P("NodeID", node, "ParentNodeID", parent, "NodeType", type, "User", "u"));
+        }
+
+        [Fact]
+        public void DepartmentPickersStarWhatIsLinkedToTheDepartment()
+        {
+            MDepartment dao = new MDepartment(Db);
+            string north = AddRegion(new MRegion(Db), "North"), south = AddRegion(new MRegion(Db), "South");
+            string department = AddDepartment("Q1"), otherDepartment = AddDepartment("Q2");
+            string[] bodies = { Guid.NewGuid().ToString(), Guid.NewGuid().ToString(), Guid.NewGuid().ToString() };
+            for (int i = 0; i < 3; i++)
+                dao.DBManager.ExecuteNonQuery("INSERT INTO MManagementBody (GUID, ManagementBodyName) VALUES (N'" + bodies[i] + "', N'Body " + i + "')");
+            Link(department, south, "1");
+            Link(bodies[1], department, "2");
+            Link(bodies[2], otherDepartment, "2");
+
+            DataSet regions = dao.GetRegion(department);
+            Assert.Equal(new[] { "South", "North" }, Column(regions, "RegionName"));
+            Assert.Equal(new[] { "LightStar", "BlackStar" }, Column(regions, "Icon"));
+            DataSet managementBodies = dao.GetManagementBody(department);
+            Assert.Equal(new[] { "Body 1", "Body 0" }, Column(managementBodies, "ManagementBodyName"));
+            Assert.Equal(new[] { "LightStar", "BlackStar" }, Column(managementBodies, "Icon"));
+            DataSet departments = dao.GetDepartment(bodies[1]);
+            Assert.Equal(new[] { department, otherDepartment }, Column(departments, "GUID"));
+            Assert.Equal(new[] { "LightStar", "BlackStar" }, Column(departments, "Icon"));
+        }
+
+        [Fact]
+        public void RegionsAreAddedListedUpdatedDeletedAndPickTheirDepartments()
+        {
+            MRegion dao = new MRegion(Db);
+            string east = AddRegion(dao, "East"), west = AddRegion(dao, "West");
+            string[] departments = { AddDepartment("E1"), AddDepartment("E2"), AddDepartment("E3") };
+            Link(departments[1], east, "1");
+            Link(departments[2], west, "1");
+
+            DataSet picked = dao.GetDepartment(east);
+            Assert.Equal(new[] { departments[1], departments[0] }, Column(picked, "GUID"));
+            Assert.Equal(new[] { "LightStar", "BlackStar" }, Column(picked, "Icon"));
+            DataSet regions = dao.GetRegion(departments[2]);
+            Assert.Equal(new[] { west, east }, Column(regions, "GUID"));
+            Assert.Equal(new[] { "LightStar", "BlackStar" }, Column(regions, "Icon"));
+
+            string eastAndWest = " and RegionName in ('East', 'West') order by RegionName";
+            Assert.Equal(new[] { "East", "West" }, Column(dao.GetList(eastAndWest), "RegionName"));
+            Assert.Equal(new[] { "West" }, Column(dao.GetList(P("GUID", west, "SortColumn", "RegionName", "SortType", "asc")), "RegionName"));
+            dao.Update(P("GUID", west, "RegionName", "West", "RegionNumber", "W9", "UpdateUser", "v"));
+            dao.Delete(P("GUID", east));
+            Assert.Equal(new[] { "W9" }, Column(dao.GetList(eastAndWest), "RegionNumber"));
         }
     }
 }

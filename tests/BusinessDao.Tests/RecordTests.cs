@@ -5,14 +5,8 @@ using static BusinessDao.Tests.StandInFixture;
 namespace BusinessDao.Tests
 {
     /// <summary>Certificates, organisation products, TC barcodes, sync history and asset types.</summary>
-    public class RecordTests : IClassFixture<StandInFixture>
+    public class RecordTests : StandInFixture
     {
-        private readonly string Db;
-
-        public RecordTests(StandInFixture fixture)
-        {
-            Db = fixture.ConnectionString;
-        }
 
         [Fact]
         public void CertificatesAreAddedListedUpdatedAndDeleted()

@@ -7,12 +7,12 @@ using SqlServerStandIn;
 
 namespace BusinessDao.Tests
 {
-    /// <summary>The stand-in for SQL Server on a free port, with db/schema.sql: one database a test class.</summary>
-    public sealed class StandInFixture : IDisposable
+    /// <summary>The stand-in for SQL Server on a free port, with db/schema.sql: a new database for each test.</summary>
+    public abstract class StandInFixture : IDisposable
     {
         private readonly StandInServer Server;
 
-        public StandInFixture()
+        protected StandInFixture()
         {
             string root = AppContext.BaseDirectory;
             while (!File.Exists(Path.Combine(root, "db", "schema.sql")))
@@ -20,7 +20,8 @@ namespace BusinessDao.Tests
             Server = new StandInServer(0, Path.Combine(root, "db", "schema.sql"));
         }
 
-        public string ConnectionString
+        /// <summary>The connection string of the stand-in.</summary>
+        protected string Db
         {
             get { return Server.ConnectionString; }
         }

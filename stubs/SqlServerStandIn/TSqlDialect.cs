@@ -223,7 +223,7 @@ namespace SqlServerStandIn
             t.Insert(end + 1, new Token(TokenKind.Number, count));
         }
 
-        /// <summary>select name = expr, ... -> select expr AS name, ...</summary>
+        /// <summary>select name = expr, ... -> select expr AS name, ...; select a.[Col] -> select a.[Col] AS [Col]</summary>
         private static void MoveAliases(List<Token> t, int select)
         {
             int item = select + 1;
@@ -244,6 +244,13 @@ namespace SqlServerStandIn
                     t[item].Lead = name.Lead;
                     t.Insert(end - 2, new Token(TokenKind.Word, "AS"));
                     t.Insert(end - 1, new Token(name.Kind, name.Text));
+                }
+                else if (end == item + 3 && t[item + 1].Is(".") && (t[item + 2].Kind == TokenKind.Word || t[item + 2].Kind == TokenKind.Bracket))
+                {
+                    // a.[Col] is named Col, so that ORDER BY Col means this output column, as in T-SQL
+                    t.Insert(end, new Token(TokenKind.Word, "AS"));
+                    t.Insert(end + 1, new Token(t[item + 2].Kind, t[item + 2].Text));
+                    end += 2;
                 }
                 if (end >= t.Count || !t[end].Is(",")) return;
                 item = end + 1;

@@ -4,7 +4,7 @@ using static BusinessDao.Tests.StandInFixture;
 
 namespace BusinessDao.Tests
 {
-    /// <summary>Certificates, organisation products, TC barcodes, sync history and asset types.</summary>
+    /// <summary>Certificates, organisation products, TC barcodes, sync history, asset types and curves.</summary>
     public class RecordTests : StandInFixture
     {
 
@@ -88,6 +88,19 @@ namespace BusinessDao.Tests
                 + " INSERT INTO MAssetType (AssetTypeID, AssetTypeName, Sort) VALUES (3, N'Lathe', 1)");
             Assert.Equal(new[] { "Tool", "Press" }, Column(dao.GetList(" and Sort > 1 order by Sort"), "AssetTypeName"));
             Assert.Equal(new[] { "Press", "Tool", "Lathe" }, Column(dao.GetList(P("SortColumn", "Sort", "SortType", "desc")), "AssetTypeName"));
+        }
+
+        [Fact]
+        public void CurveDataIsTheLatestNamedCurveOfTheUpcPair()
+        {
+            tblUpc1Upcv dao = new tblUpc1Upcv(Db);
+            dao.DBManager.ExecuteNonQuery("INSERT INTO tblUpc1Upcv VALUES (N'U1', N'V1', N'c-old', N'2026-01-01') INSERT INTO tblUpc1Upcv VALUES (N'U1', N'V1', N'c-new', N'2026-02-01')"
+                + " INSERT INTO tblUpc1Upcv VALUES (N'U1', N'V1', N'', N'2026-03-01') INSERT INTO tblUpc1Upcv VALUES (N'U2', N'V1', N'c-other', N'2026-04-01')"
+                + " INSERT INTO tblUpcvFile VALUES (N'c-old', N'1,2') INSERT INTO tblUpcvFile VALUES (N'c-new', N'3,4') INSERT INTO tblUpcvFile VALUES (N'c-other', N'5,6')"
+                + " INSERT INTO tblProductFileData VALUES (N'U1', N'7,8') INSERT INTO tblProductFileData VALUES (N'U2', N'9')");
+
+            Assert.Equal(new[] { "3,4" }, Column(dao.GetUpc1UpcvCurveData(P("UpcId1", "U1", "UpcIdv", "V1")), "CurveData"));
+            Assert.Equal(new[] { "7,8" }, Column(dao.GetProductFileData(P("UPC1", "U1")), "CurveData"));
         }
     }
 }

@@ -44,10 +44,10 @@ namespace BusinessDao.Tests
             return new WorkParameters(Table(string.Join(" ", names), namesAndValues.Where((v, i) => i % 2 == 1).ToArray()), true);
         }
 
-        /// <summary>The values of one column of the first table.</summary>
-        public static string[] Column(DataSet ds, string name)
+        /// <summary>The values of one column of a table (the first by default).</summary>
+        public static string[] Column(DataSet ds, string name, int table = 0)
         {
-            return ds.Tables[0].Rows.Cast<DataRow>().Select(r => Convert.ToString(r[name])).ToArray();
+            return ds.Tables[table].Rows.Cast<DataRow>().Select(r => Convert.ToString(r[name])).ToArray();
         }
 
         public void Dispose()

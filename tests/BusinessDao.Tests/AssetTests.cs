@@ -16,16 +16,6 @@ namespace BusinessDao.Tests
             Dao = new DAsset(Db);
         }
 
-        private static string NewId()
-        {
-            return Guid.NewGuid().ToString().ToUpperInvariant();
-        }
-
-        private void Link(string node, string parent, string type)
-        {
-            new MNodeRelate(Db).Add(P("NodeID", node, "ParentNodeID", parent, "NodeType", type, "User", "u"));
-        }
-
         private string AddNamed(string table, string column, string name)
         {
             string id = NewId();

@@ -18,7 +18,7 @@ namespace BusinessDao.Tests
 
         private string AddLine(string number, string name)
         {
-            string id = Guid.NewGuid().ToString().ToUpperInvariant();
+            string id = NewId();
             Dao.Add(P("GUID", id, "LineNumber", number, "LineName", name, "CreateUser", "u"));
             return id;
         }
@@ -61,12 +61,12 @@ namespace BusinessDao.Tests
         public void PickersStarTheLinesWorkCentreAndTheAssetsUnderIt()
         {
             string line = AddLine("P1", "Paint"), other = AddLine("P2", "Press");
-            string centre = Guid.NewGuid().ToString(), otherCentre = Guid.NewGuid().ToString();
+            string centre = NewId(), otherCentre = NewId();
             Dao.DBManager.ExecuteNonQuery("INSERT INTO MWorkCenter (GUID, WorkCenterName) VALUES (N'" + otherCentre + "', N'A centre') INSERT INTO MWorkCenter (GUID, WorkCenterName) VALUES (N'" + centre + "', N'B centre')");
             MNodeRelate links = new MNodeRelate(Db);
             links.Add(P("NodeID", line, "ParentNodeID", centre, "NodeType", "5"));
             DAsset assets = new DAsset(Db);
-            string[] ids = { Guid.NewGuid().ToString(), Guid.NewGuid().ToString(), Guid.NewGuid().ToString() };
+            string[] ids = { NewId(), NewId(), NewId() };
             for (int i = 0; i < 3; i++)
                 assets.Add(P("GUID", ids[i], "AssetBarcode", "A" + i, "AssetName", "Asset " + i));
             links.Add(P("NodeID", ids[1], "ParentNodeID", line, "NodeType", "4"));
@@ -84,7 +84,7 @@ namespace BusinessDao.Tests
         public void SequencesAreAddedListedUpdatedAndDeleted()
         {
             MSequence dao = new MSequence(Db);
-            string line = Guid.NewGuid().ToString();
+            string line = NewId();
             dao.Add(P("SequenceNumber", "010", "SequenceName", "Weld", "LineID", line, "CreateUser", "u"));
             dao.Add(P("SequenceNumber", "020", "SequenceName", "Grind", "LineID", line, "CreateUser", "u"));
 

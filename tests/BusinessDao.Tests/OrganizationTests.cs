@@ -1,4 +1,3 @@
-using System;
 using System.Data;
 using Xunit;
 using static BusinessDao.Tests.StandInFixture;
@@ -30,21 +29,16 @@ namespace BusinessDao.Tests
 
         private string AddRegion(MRegion dao, string name)
         {
-            string id = Guid.NewGuid().ToString().ToUpperInvariant();
+            string id = NewId();
             dao.Add(P("GUID", id, "RegionName", name, "RegionNumber", name, "CreateUser", "u"));
             return id;
         }
 
         private string AddDepartment(string name)
         {
-            string id = Guid.NewGuid().ToString().ToUpperInvariant();
+            string id = NewId();
             new MDepartment(Db).Add(P("GUID", id, "DepartmentName", name, "DepartmentNumber", name));
             return id;
-        }
-
-        private void Link(string node, string parent, string type)
-        {
-            new MNodeRelate(Db).Add(P("NodeID", node, "ParentNodeID", parent, "NodeType", type, "User", "u"));
         }
 
         [Fact]
@@ -53,7 +47,7 @@ namespace BusinessDao.Tests
             MDepartment dao = new MDepartment(Db);
             string north = AddRegion(new MRegion(Db), "North"), south = AddRegion(new MRegion(Db), "South");
             string department = AddDepartment("Q1"), otherDepartment = AddDepartment("Q2");
-            string[] bodies = { Guid.NewGuid().ToString(), Guid.NewGuid().ToString(), Guid.NewGuid().ToString() };
+            string[] bodies = { NewId(), NewId(), NewId() };
             for (int i = 0; i < 3; i++)
                 dao.DBManager.ExecuteNonQuery("INSERT INTO MManagementBody (GUID, ManagementBodyName) VALUES (N'" + bodies[i] + "', N'Body " + i + "')");
             Link(department, south, "1");

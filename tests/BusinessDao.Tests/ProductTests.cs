@@ -1,4 +1,3 @@
-using System;
 using System.Data;
 using CommonData;
 using Xunit;
@@ -9,11 +8,6 @@ namespace BusinessDao.Tests
     /// <summary>Node links and products: MNodeRelate, MProduct.</summary>
     public class ProductTests : StandInFixture
     {
-        private static string NewId()
-        {
-            return Guid.NewGuid().ToString().ToUpperInvariant();
-        }
-
         [Fact]
         public void NodeLinksAreAddedListedUpdatedDeletedAndVoided()
         {

@@ -26,6 +26,18 @@ namespace BusinessDao.Tests
             get { return Server.ConnectionString; }
         }
 
+        /// <summary>A new GUID, written as SQL Server writes it.</summary>
+        public static string NewId()
+        {
+            return Guid.NewGuid().ToString().ToUpperInvariant();
+        }
+
+        /// <summary>Links a node to its parent in MNodeRelate.</summary>
+        protected void Link(string node, string parent, string type)
+        {
+            new BusinessDao.MNodeRelate(Db).Add(P("NodeID", node, "ParentNodeID", parent, "NodeType", type, "User", "u"));
+        }
+
         /// <summary>A DataTable as a caller fills it: column names split at spaces, a row each.</summary>
         public static DataTable Table(string columns, params string[][] rows)
         {

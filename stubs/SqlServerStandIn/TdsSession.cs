@@ -41,15 +41,22 @@ namespace SqlServerStandIn
                 while ((message = ReadMessage(out type, out status)) != null)
                 {
                     if ((status & 0x08) != 0 && TransactionId != 0) EndTransaction("ROLLBACK", 10, new TokenWriter());
-                    switch (type)
+                    try
                     {
-                        case 0x12: Send(PreLoginResponse()); break;
-                        case 0x10: Login(message); break;
-                        case 0x01: Batch(Encoding.Unicode.GetString(message, SkipHeaders(message), message.Length - SkipHeaders(message)), null, false); break;
-                        case 0x03: Rpc(message); break;
-                        case 0x0E: TransactionRequest(message); break;
-                        case 0x06: Send(new TokenWriter().Done(TokenDone, DoneAttention, 0, 0)); break;
-                        default: Send(new TokenWriter().Error("The stand-in does not take TDS messages of type " + type).Done(TokenDone, DoneError, 0, 0)); break;
+                        switch (type)
+                        {
+                            case 0x12: Send(PreLoginResponse()); break;
+                            case 0x10: Login(message); break;
+                            case 0x01: Batch(Encoding.Unicode.GetString(message, SkipHeaders(message), message.Length - SkipHeaders(message)), null, false); break;
+                            case 0x03: Rpc(message); break;
+                            case 0x0E: TransactionRequest(message); break;
+                            case 0x06: Send(new TokenWriter().Done(TokenDone, DoneAttention, 0, 0)); break;
+                            default: throw new NotSupportedException("The stand-in does not take TDS messages of type " + type);
+                        }
+                    }
+                    catch (Exception e) when (e is NotSupportedException || e is ArgumentException || e is IndexOutOfRangeException || e is InvalidCastException)
+                    {
+                        Send(new TokenWriter().Error(e.Message).Done(type == 0x03 ? TokenDoneProc : TokenDone, DoneError, 0, 0));
                     }
                 }
             }

@@ -2,7 +2,6 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
 using Xunit;
-using static BusinessDao.Tests.StandInFixture;
 
 namespace BusinessDao.Tests
 {

@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using CommonData;
 using Xunit;
-using static BusinessDao.Tests.StandInFixture;
 
 namespace BusinessDao.Tests
 {
@@ -14,13 +13,6 @@ namespace BusinessDao.Tests
         public AssetTests()
         {
             Dao = new DAsset(Db);
-        }
-
-        private string AddNamed(string table, string column, string name)
-        {
-            string id = NewId();
-            Dao.DBManager.ExecuteNonQuery("INSERT INTO " + table + " ([GUID], [" + column + "]) VALUES (N'" + id + "', N'" + name + "')");
-            return id;
         }
 
         [Fact]

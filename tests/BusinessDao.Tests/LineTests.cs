@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Linq;
 using Xunit;
-using static BusinessDao.Tests.StandInFixture;
 
 namespace BusinessDao.Tests
 {
@@ -61,8 +60,7 @@ namespace BusinessDao.Tests
         public void PickersStarTheLinesWorkCentreAndTheAssetsUnderIt()
         {
             string line = AddLine("P1", "Paint"), other = AddLine("P2", "Press");
-            string centre = NewId(), otherCentre = NewId();
-            Dao.DBManager.ExecuteNonQuery("INSERT INTO MWorkCenter (GUID, WorkCenterName) VALUES (N'" + otherCentre + "', N'A centre') INSERT INTO MWorkCenter (GUID, WorkCenterName) VALUES (N'" + centre + "', N'B centre')");
+            string otherCentre = AddNamed("MWorkCenter", "WorkCenterName", "A centre"), centre = AddNamed("MWorkCenter", "WorkCenterName", "B centre");
             MNodeRelate links = new MNodeRelate(Db);
             links.Add(P("NodeID", line, "ParentNodeID", centre, "NodeType", "5"));
             DAsset assets = new DAsset(Db);

@@ -1,6 +1,5 @@
 using System.Data;
 using Xunit;
-using static BusinessDao.Tests.StandInFixture;
 
 namespace BusinessDao.Tests
 {
@@ -47,9 +46,8 @@ namespace BusinessDao.Tests
             MDepartment dao = new MDepartment(Db);
             string north = AddRegion(new MRegion(Db), "North"), south = AddRegion(new MRegion(Db), "South");
             string department = AddDepartment("Q1"), otherDepartment = AddDepartment("Q2");
-            string[] bodies = { NewId(), NewId(), NewId() };
-            for (int i = 0; i < 3; i++)
-                dao.DBManager.ExecuteNonQuery("INSERT INTO MManagementBody (GUID, ManagementBodyName) VALUES (N'" + bodies[i] + "', N'Body " + i + "')");
+            string[] bodies = { AddNamed("MManagementBody", "ManagementBodyName", "Body 0"), AddNamed("MManagementBody", "ManagementBodyName", "Body 1"),
+                AddNamed("MManagementBody", "ManagementBodyName", "Body 2") };
             Link(department, south, "1");
             Link(bodies[1], department, "2");
             Link(bodies[2], otherDepartment, "2");

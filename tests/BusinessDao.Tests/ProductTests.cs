@@ -1,7 +1,6 @@
 using System.Data;
 using CommonData;
 using Xunit;
-using static BusinessDao.Tests.StandInFixture;
 
 namespace BusinessDao.Tests
 {
@@ -59,11 +58,13 @@ namespace BusinessDao.Tests
         [Fact]
         public void ProductPickersStarWhatTheProductsAssetStandsUnder()
         {
-            string line = NewId(), centre = NewId(), body = NewId(), asset = NewId(), product = NewId();
+            string asset = NewId(), product = NewId();
+            string centre = AddNamed("MWorkCenter", "WorkCenterName", "C1"), body = AddNamed("MManagementBody", "ManagementBodyName", "M1");
+            AddNamed("MWorkCenter", "WorkCenterName", "C2");
+            AddNamed("MManagementBody", "ManagementBodyName", "M2");
+            string line = AddNamed("MProductionLine", "LineNumber", "L1");
+            AddNamed("MProductionLine", "LineNumber", "L2");
             MProduct dao = new MProduct(Db);
-            dao.DBManager.ExecuteNonQuery("INSERT INTO MWorkCenter (GUID, WorkCenterName) VALUES (N'" + centre + "', N'C1') INSERT INTO MWorkCenter (GUID, WorkCenterName) VALUES (N'" + NewId() + "', N'C2')"
-                + " INSERT INTO MManagementBody (GUID, ManagementBodyName) VALUES (N'" + body + "', N'M1') INSERT INTO MManagementBody (GUID, ManagementBodyName) VALUES (N'" + NewId() + "', N'M2')"
-                + " INSERT INTO MProductionLine (GUID, LineNumber) VALUES (N'" + line + "', N'L1') INSERT INTO MProductionLine (GUID, LineNumber) VALUES (N'" + NewId() + "', N'L2')");
             DAsset assets = new DAsset(Db);
             assets.Add(P("GUID", asset, "AssetBarcode", "A1", "ProductLineID", line, "WorkCenterID", centre, "ManagementBodyID", body));
             assets.Add(P("AssetBarcode", "A2"));

@@ -1,6 +1,5 @@
 using System.Data;
 using Xunit;
-using static BusinessDao.Tests.StandInFixture;
 
 namespace BusinessDao.Tests
 {

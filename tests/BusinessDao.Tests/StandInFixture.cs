@@ -38,6 +38,14 @@ namespace BusinessDao.Tests
             new BusinessDao.MNodeRelate(Db).Add(P("NodeID", node, "ParentNodeID", parent, "NodeType", type, "User", "u"));
         }
 
+        /// <summary>Adds a row with a new GUID and a name (MWorkCenter and MManagementBody have no DAO that writes them).</summary>
+        protected string AddNamed(string table, string column, string name)
+        {
+            string id = NewId();
+            new DataBaseManager(Db).ExecuteNonQuery("INSERT INTO " + table + " ([GUID], [" + column + "]) VALUES (N'" + id + "', N'" + name + "')");
+            return id;
+        }
+
         /// <summary>A DataTable as a caller fills it: column names split at spaces, a row each.</summary>
         public static DataTable Table(string columns, params string[][] rows)
         {

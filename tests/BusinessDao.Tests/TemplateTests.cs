@@ -1,7 +1,6 @@
 using System.Data;
 using System.Linq;
 using Xunit;
-using static BusinessDao.Tests.StandInFixture;
 
 namespace BusinessDao.Tests
 {

@@ -139,8 +139,8 @@ namespace BusinessDao
             sbSql.AppendLine(" " + Param.GetSqlParam("AssetBarcode"));
             sbSql.AppendLine(" ," + Param.GetSqlParam("AssetName"));
             sbSql.AppendLine(" ," + Param.GetNullSqlParam("ParentAssetID"));
-            sbSql.AppendLine(" ," + Param.GetNullSqlParam("OrganizeID"));
-            sbSql.AppendLine(" ," + Param.GetNullSqlParam("OrganizeName"));
+            sbSql.AppendLine(" ," + Param.GetNullSqlParam("DepartmentID"));
+            sbSql.AppendLine(" ," + Param.GetNullSqlParam("DepartmentName"));
             sbSql.AppendLine(" ," + Param.GetSqlParam("CreateUserID"));
             sbSql.AppendLine(" ," + Param.GetSqlParam("UpdateUserID"));
             sbSql.AppendLine(" ," + Param.GetSqlParam("ProductLineID"));

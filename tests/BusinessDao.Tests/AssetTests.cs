@@ -19,7 +19,8 @@ namespace BusinessDao.Tests
         public void AssetRecordsAreAddedFoundListedUpdatedAndDeleted()
         {
             string line = NewId();
-            Dao.Add(P("AssetBarcode", "B-2", "AssetName", "Press", "ProductLineID", line, "CreateUserID", "u"));
+            string department = NewId();
+            Dao.Add(P("AssetBarcode", "B-2", "AssetName", "Press", "ProductLineID", line, "DepartmentID", department, "DepartmentName", "Dept", "CreateUserID", "u"));
             Dao.Add(P("AssetBarcode", "B-1", "AssetName", "Lathe", "ProductLineID", line, "AssetType", "Tool", "CreateUserID", "u"));
 
             Assert.True(Dao.Exists("B-1"));
@@ -28,6 +29,8 @@ namespace BusinessDao.Tests
             DataSet byLine = Dao.GetList(P("ProductLineID", line, "SortColumn", "AssetBarcode", "SortType", "asc"));
             Assert.Equal(new[] { "Lathe", "Press" }, Column(byLine, "AssetName"));
             Assert.Equal(new[] { "Tool", "" }, Column(byLine, "AssetType"));
+            Assert.Equal(new[] { "", department }, Column(byLine, "DepartmentID"));
+            Assert.Equal(new[] { "", "Dept" }, Column(byLine, "DepartmentName"));
             string ofLine = " and ProductLineID = '" + line + "'";
             Assert.Equal(new[] { "Press" }, Column(Dao.GetList(ofLine + " and AssetName = 'Press'"), "AssetName"));
 

@@ -97,6 +97,8 @@ namespace BusinessDao
             strSql.AppendLine(" WHERE 1=1 ");
 
             strSql.AppendLine(" and convert(nvarchar(40),[OrgGUID]) =  " + Param.GetSqlParam("OrgGUID"));
+            if (Param.Contains("ProductID"))//产品ID
+                strSql.AppendLine(" and [ProductID] =  " + Param.GetSqlParam("ProductID"));
             return strSql.ToString();
         }
         /// <summary>

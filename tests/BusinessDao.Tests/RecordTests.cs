@@ -36,7 +36,12 @@ namespace BusinessDao.Tests
             string org = "2B3C0C3E-0000-4000-8000-000000000001";
             dao.Add(P("OrgGUID", org, "ProductID", "P1", "OrgName", "Plant", "ProductName", "Pump", "User", "u"));
             dao.Add(P("OrgGUID", org, "ProductID", "P2", "OrgName", "Plant", "ProductName", "Gear", "User", "u"));
-            dao.Update(P("OrgGUID", org, "ProductName", "Spare", "User", "v"));
+            dao.Update(P("OrgGUID", org, "ProductID", "P2", "ProductName", "Spare", "User", "v"));
+            dao.Update(P("OrgGUID", org, "OrgName", "Works", "User", "v"));
+
+            DataSet all = dao.DBManager.ExecuteDataSet("SELECT ProductID, ProductName, OrgName FROM DOrganizationProduct ORDER BY ProductID");
+            Assert.Equal(new[] { "Pump", "Spare" }, Column(all, "ProductName"));
+            Assert.Equal(new[] { "Works", "Works" }, Column(all, "OrgName"));
             dao.Delete(P("OrgGUID", org, "ProductID", "P1"));
 
             DataSet left = dao.DBManager.ExecuteDataSet("SELECT ProductID, ProductName, CreateUser, UpdateUser FROM DOrganizationProduct");

@@ -174,8 +174,7 @@ namespace BusinessDao
             Strsql.AppendLine(" ,[UpdateUser] = " + Param.GetSqlParam("User"));
             Strsql.AppendLine(" ,[UpdateTime] = GETDATE()");
             Strsql.AppendLine(" WHERE [IsValid] = 1 ");
-            if (Param.Contains("GUID"))
-                Strsql.AppendLine(" and convert(nvarchar(40),[GUID]) =  " + Param.GetSqlParam("GUID"));
+            Strsql.AppendLine(" and convert(nvarchar(40),[GUID]) =  " + Param.GetSqlParam("GUID"));
 
             return Strsql.ToString();
         }

@@ -23,6 +23,7 @@ namespace BusinessDao.Tests
 
             dao.Update(P("GUID", guids[1], "User", "v", "WorkerName", "Wang Wei"));
             dao.Delete(P("GUID", guids[0], "User", "v"));
+            dao.Delete(P("User", "v"));
             DataSet left = dao.GetList("");
             Assert.Equal(new[] { "Wang Wei" }, Column(left, "WorkerName"));
             Assert.Equal(new[] { "v" }, Column(left, "UpdateUser"));

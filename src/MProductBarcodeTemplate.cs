@@ -111,7 +111,7 @@ namespace BusinessDao
             sb.AppendLine("  ");
             sb.AppendLine(" SELECT  ");
             sb.AppendLine(" [GUID] ");
-            sb.AppendLine(" ,([ProductID] + [TemplateType]) as [ID]");
+            sb.AppendLine(" ,([ProductID] + isnull([TemplateType],'')) as [ID]");
             sb.AppendLine(" ,[ProductID] ");
             sb.AppendLine(" ,[Template] ");
             sb.AppendLine(" ,[StartDate] ");

@@ -61,14 +61,13 @@ namespace BusinessDao.Tests
         {
             string line = AddLine("P1", "Paint"), other = AddLine("P2", "Press");
             string otherCentre = AddNamed("MWorkCenter", "WorkCenterName", "A centre"), centre = AddNamed("MWorkCenter", "WorkCenterName", "B centre");
-            MNodeRelate links = new MNodeRelate(Db);
-            links.Add(P("NodeID", line, "ParentNodeID", centre, "NodeType", "5"));
+            Link(line, centre, "5");
             DAsset assets = new DAsset(Db);
             string[] ids = { NewId(), NewId(), NewId() };
             for (int i = 0; i < 3; i++)
                 assets.Add(P("GUID", ids[i], "AssetBarcode", "A" + i, "AssetName", "Asset " + i));
-            links.Add(P("NodeID", ids[1], "ParentNodeID", line, "NodeType", "4"));
-            links.Add(P("NodeID", ids[2], "ParentNodeID", other, "NodeType", "4"));
+            Link(ids[1], line, "4");
+            Link(ids[2], other, "4");
 
             DataSet centres = Dao.GetWorkCenter(line);
             Assert.Equal(new[] { centre, otherCentre }, Column(centres, "GUID"));

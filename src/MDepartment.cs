@@ -149,13 +149,13 @@ namespace BusinessDao
         public override string _Delete(WorkParameters Param)
         {
             StringBuilder Strsql = new StringBuilder();
-            string[] s = Param.GetParam("GUID").Split(',');
-            foreach (string a in s)
+            string[] guids = Param.GetParam("GUID").Split(',');
+            foreach (string guid in guids)
             {
                 Strsql.AppendLine(" UPDATE [MDepartment] ");
                 Strsql.AppendLine(" SET ValidFlag=0");
                 Strsql.AppendLine(" where ");
-                Strsql.AppendLine(" convert(nvarchar(40),[GUID]) = '" + Function.Quote(a) + "'");
+                Strsql.AppendLine(" convert(nvarchar(40),[GUID]) = '" + Function.Quote(guid) + "'");
             }
             return Strsql.ToString();
         }

@@ -120,13 +120,13 @@ namespace BusinessDao
         public override string _Delete(WorkParameters Param)
         {
             StringBuilder strSql = new StringBuilder();
-            string[] guid = Param.GetParam("GUID").Split(',');
-            foreach (string s in guid)
+            string[] guids = Param.GetParam("GUID").Split(',');
+            foreach (string guid in guids)
             {
             strSql.AppendLine(" UPDATE [MProduct] ");
             strSql.AppendLine(" SET ValidFlag=0");
             strSql.AppendLine(" where ");
-            strSql.AppendLine(" convert(nvarchar(40),[GUID]) = '" + Function.Quote(s) + "'");
+            strSql.AppendLine(" convert(nvarchar(40),[GUID]) = '" + Function.Quote(guid) + "'");
             }
             return strSql.ToString();
         }

@@ -133,14 +133,14 @@ namespace BusinessDao
         /// <param name="Param"></param>
         public override string _Delete(WorkParameters Param)
         {
-            string[] guid = Param.GetParam("GUID").Split(',');
+            string[] guids = Param.GetParam("GUID").Split(',');
             StringBuilder strSql = new StringBuilder();
-            foreach (string s in guid)
+            foreach (string guid in guids)
             {
             strSql.AppendLine(" UPDATE [MSequence] ");
             strSql.AppendLine(" SET ValidFlag=0");
             strSql.AppendLine(" where ");
-            strSql.AppendLine(" convert(nvarchar(40),[GUID]) = '" + Function.Quote(s) + "'");
+            strSql.AppendLine(" convert(nvarchar(40),[GUID]) = '" + Function.Quote(guid) + "'");
             }
             return strSql.ToString();
         }

@@ -305,7 +305,7 @@ namespace BusinessDao
 
         public void UpdateNodeChange(DataSet ds , bool isDelete = false)
         {
-            List<string> str = new List<string>();
+            List<string> sqls = new List<string>();
 
             //更新资产--并行
             Parallel.For(0,ds.Tables.Count,t => {
@@ -337,33 +337,33 @@ namespace BusinessDao
                     sql.AppendLine(" [UpdateTime] = getdate() ");
                     if (!isDelete)
                     {
-                        DataTable dt1 = GetParentNode(work);
+                        DataTable parents = GetParentNode(work);
                         bool isworkCenter = true;
-                        for (int i = 0; i < dt1.Rows.Count;i++)
+                        for (int i = 0; i < parents.Rows.Count;i++)
                         {
-                            switch (dt1.Rows[i]["NodeType"].ToString())
+                            switch (parents.Rows[i]["NodeType"].ToString())
                             {
                                 case "5":
                                     isworkCenter = false;
-                                    sql.AppendLine(" ,[WorkCenterID] = '" + dt1.Rows[i]["ParentNodeID"].ToString() + "'");
-                                    sql.AppendLine(" ,[WorkCenterName] = (select top 1 WorkCenterName from dbo.MWorkCenter where [ValidFlag] = '1' and [GUID] ='" + dt1.Rows[i]["ParentNodeID"].ToString() + "') ");
+                                    sql.AppendLine(" ,[WorkCenterID] = '" + parents.Rows[i]["ParentNodeID"].ToString() + "'");
+                                    sql.AppendLine(" ,[WorkCenterName] = (select top 1 WorkCenterName from dbo.MWorkCenter where [ValidFlag] = '1' and [GUID] ='" + parents.Rows[i]["ParentNodeID"].ToString() + "') ");
                                     break;
                                 case "4":
                                     if (isworkCenter)
                                     {
-                                        sql.AppendLine(" ,[WorkCenterID] = '" + dt1.Rows[i]["ParentNodeID"].ToString() + "'");
-                                        sql.AppendLine(" ,[WorkCenterName] = (select top 1 WorkCenterName from dbo.MWorkCenter where [ValidFlag] = '1' and [GUID] ='" + dt1.Rows[i]["ParentNodeID"].ToString() + "') ");
+                                        sql.AppendLine(" ,[WorkCenterID] = '" + parents.Rows[i]["ParentNodeID"].ToString() + "'");
+                                        sql.AppendLine(" ,[WorkCenterName] = (select top 1 WorkCenterName from dbo.MWorkCenter where [ValidFlag] = '1' and [GUID] ='" + parents.Rows[i]["ParentNodeID"].ToString() + "') ");
                                     }
-                                    sql.AppendLine(" ,[ProductLineID] = '" + dt1.Rows[i]["ParentNodeID"].ToString() + "'");
-                                    sql.AppendLine(" ,[ProductLineName] = (select top 1 LineName from dbo.MProductionLine where [ValidFlag] = '1' and [GUID] ='" + dt1.Rows[i]["ParentNodeID"].ToString() + "') ");
+                                    sql.AppendLine(" ,[ProductLineID] = '" + parents.Rows[i]["ParentNodeID"].ToString() + "'");
+                                    sql.AppendLine(" ,[ProductLineName] = (select top 1 LineName from dbo.MProductionLine where [ValidFlag] = '1' and [GUID] ='" + parents.Rows[i]["ParentNodeID"].ToString() + "') ");
                                     break;
                                 case "3":
-                                    sql.AppendLine(" ,[ManagementBodyID] = '" + dt1.Rows[i]["ParentNodeID"].ToString() + "'");
-                                    sql.AppendLine(" ,[ManagementBodyName] = (select top 1 ManagementBodyName from dbo.MManagementBody where [ValidFlag] = '1' and [GUID] = '" + dt1.Rows[i]["ParentNodeID"].ToString() + "') ");
+                                    sql.AppendLine(" ,[ManagementBodyID] = '" + parents.Rows[i]["ParentNodeID"].ToString() + "'");
+                                    sql.AppendLine(" ,[ManagementBodyName] = (select top 1 ManagementBodyName from dbo.MManagementBody where [ValidFlag] = '1' and [GUID] = '" + parents.Rows[i]["ParentNodeID"].ToString() + "') ");
                                     break;
                                 case "2":
-                                    sql.AppendLine(" ,[DepartmentID] = '" + dt1.Rows[i]["ParentNodeID"].ToString() + "'");
-                                    sql.AppendLine(" ,[DepartmentName] =  (select top 1 [DepartmentName] from dbo.MDepartment where [ValidFlag] = '1' and [GUID] = '" + dt1.Rows[i]["ParentNodeID"].ToString() + "') ");
+                                    sql.AppendLine(" ,[DepartmentID] = '" + parents.Rows[i]["ParentNodeID"].ToString() + "'");
+                                    sql.AppendLine(" ,[DepartmentName] =  (select top 1 [DepartmentName] from dbo.MDepartment where [ValidFlag] = '1' and [GUID] = '" + parents.Rows[i]["ParentNodeID"].ToString() + "') ");
                                      break;
                             }
                         }
@@ -416,14 +416,14 @@ namespace BusinessDao
                         sql.AppendLine(" [ValidFlag]='1'  ");
                         sql.AppendLine(" and [GUID]=" + work.GetSqlParam("NodeID"));
                     }
-                    lock (str)
+                    lock (sqls)
                     {
-                        str.Add(sql.ToString());
+                        sqls.Add(sql.ToString());
                     }
                 }
             } );
 
-            DBManager.ExecuteSqlTran(str);
+            DBManager.ExecuteSqlTran(sqls);
         }
 
         private DataTable GetParentNode(WorkParameters p)

@@ -192,9 +192,9 @@ namespace BusinessDao
             sb.AppendLine(" and [TemplateType] = " + Param.GetSqlParam("TemplateType"));
             sb.AppendLine(" order by [VersionName] desc ");
 
-            DataTable functiondt = DBManager.ExecuteDataSet(sb.ToString()).Tables[0];
+            DataTable versionTable = DBManager.ExecuteDataSet(sb.ToString()).Tables[0];
 
-            if (functiondt.Rows.Count > 0) return Convert.ToString(Function.toInt32(functiondt.Rows[0]["VersionName"].ToString()) + 1);
+            if (versionTable.Rows.Count > 0) return Convert.ToString(Function.toInt32(versionTable.Rows[0]["VersionName"].ToString()) + 1);
 
             return "100";
         }

@@ -240,14 +240,14 @@ namespace BusinessDao
             DBManager.ExecuteNonQuery(sb.ToString());
         }
 
-        private static string SortColumnName(object column)
+        private static string SortColumnName(string column)
         {
-            return column == null ? "" : column.ToString().Replace("]", "]]");
+            return column == null ? "" : column.Replace("]", "]]");
         }
 
-        private static string SortDirection(object sortType)
+        private static string SortDirection(string sortType)
         {
-            string direction = sortType == null ? "" : sortType.ToString().Trim();
+            string direction = sortType == null ? "" : sortType.Trim();
             return direction.Equals("desc", StringComparison.OrdinalIgnoreCase) ? "desc" : "asc";
         }
 

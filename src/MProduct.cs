@@ -85,8 +85,8 @@ namespace BusinessDao
             strSql.AppendLine(" VALUES ");
             strSql.AppendLine(" ( ");
             strSql.AppendLine(" " + Param.GetSqlParam("ProductID"));
-            strSql.AppendLine(" , " + Param.GetSqlParam("CreateUser") + "");
-            strSql.AppendLine(" , " + Param.GetSqlParam("UpdateUser") + "");
+            strSql.AppendLine(" , " + Param.GetSqlParam("CreateUser"));
+            strSql.AppendLine(" , " + Param.GetSqlParam("UpdateUser"));
             if (Param.Contains("GUID"))
             {
                 strSql.AppendLine(" , " + Param.GetSqlParam("GUID"));

@@ -95,10 +95,10 @@ namespace BusinessDao
             strSql.AppendLine(" VALUES ");
             strSql.AppendLine(" ( ");
             strSql.AppendLine(" " + Param.GetSqlParam("SequenceNumber"));
-            strSql.AppendLine(" , " + Param.GetNullSqlParam("SequenceName") + "");
-            strSql.AppendLine(" , " + Param.GetSqlParam("CreateUser") + "");
-            strSql.AppendLine(" , " + Param.GetSqlParam("UpdateUser") + "");
-            strSql.AppendLine(" , " + Param.GetSqlParam("LineID") + "");
+            strSql.AppendLine(" , " + Param.GetNullSqlParam("SequenceName"));
+            strSql.AppendLine(" , " + Param.GetSqlParam("CreateUser"));
+            strSql.AppendLine(" , " + Param.GetSqlParam("UpdateUser"));
+            strSql.AppendLine(" , " + Param.GetSqlParam("LineID"));
             if (Param.Contains("GUID"))
             {
                 strSql.AppendLine(" , " + Param.GetSqlParam("GUID"));

@@ -266,10 +266,10 @@ namespace BusinessDao
             return DBManager.ExecuteDataSet(Strsql.ToString());
         }
 
-        public DataSet GetGridList(string temp)
+        public DataSet GetGridList(string sql)
         {
 
-            return GetList(temp);
+            return GetList(sql);
         }
 
         #endregion

@@ -188,7 +188,7 @@ namespace BusinessDao
             return  strSql.ToString();
         }
 
-        #region MyRegion
+        #region 自定义函数
 
         /// <summary>
         /// 删除节点关系
